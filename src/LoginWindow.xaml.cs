@@ -186,7 +186,7 @@ namespace Chatting_Room
 
             while (true)
             {
-                CheckIPState("203.0.113.1", ref ErrormsgText);
+                CheckIPState(System.Configuration.ConfigurationManager.AppSettings["ServerAddress"], ref ErrormsgText);
                 System.Threading.Thread.Sleep(1000);
 
             }

@@ -9,7 +9,7 @@ namespace Chatting_Room
     class MYSQLDB
     {
         //连接数据库字符串
-        private string myConnectionString ="Server = 203.0.113.10; Database=chattingroom;User ID = ChattingRoom; Password=YOUR_PASSWORD;Charset=utf8; SslMode=None;";
+        private string myConnectionString = System.Configuration.ConfigurationManager.ConnectionStrings["chattingroom"].ConnectionString;
         public MySqlConnection conn;
         public MySqlCommand cmd;
         public MySqlDataReader reader;
