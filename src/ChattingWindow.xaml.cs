@@ -77,12 +77,18 @@ namespace Chatting_Room
             m_mTime.Tick += new EventHandler(mTime_Tick);
             m_mTime.Interval = TimeSpan.FromSeconds(1);
             m_mTime.Start();
+            mTime_Tick(m_mTime, EventArgs.Empty);
             //初始化消息定时器
             m_mTimemessage = new DispatcherTimer();
             m_mTimemessage.Tick += new EventHandler(mTimeMessage_Tick);
             m_mTimemessage.Interval = TimeSpan.FromSeconds(1);
             m_mTimemessage.Start();
 
+        }
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            m_mTime.Stop();
+            m_mTimemessage.Stop();
         }
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
@@ -148,13 +154,13 @@ namespace Chatting_Room
             await Task.Run(() =>
            {
                MYSQLDB db = new MYSQLDB();
-               string sql = "select  ID, FromUserID, Message, MessageDateTime from message where ID = (select max(id) from message)";
+               string sql = "select  ID, FromUserID, Message, MessageDateTime from message where ID > nullif(@ID, '') or ID = (select max(id) from message) order by ID";
 
-               MySqlDataReader reader = db.QueryCommand(sql);
+               MySqlDataReader reader = db.QueryCommand(sql, new MySqlParameter("@ID", newestmessage));
 
                //上一次更新后的id
                newestmessage_ex = newestmessage;
-               if (reader != null && reader.Read())
+               while (reader != null && reader.Read())
                {
                    newestmessage = reader["ID"].ToString();
                    newestuserid = reader["FromUserID"].ToString();
@@ -164,7 +170,7 @@ namespace Chatting_Room
                    if (newestmessage_ex != newestmessage && newestuserid != PublicClass.pUserName)
                    {
                        mclass.isupdate = true;
-                       mclass.updatemessage = newestuserid + "(" + newestdatetime + ")\n" + newestmessagetext;
+                       mclass.updatemessage = (mclass.updatemessage == null ? "" : mclass.updatemessage + "\n") + newestuserid + "(" + newestdatetime + ")\n" + newestmessagetext;
                    }
 
                }
@@ -185,7 +191,7 @@ namespace Chatting_Room
 
         private void SendTextBox_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && SendTextBox.Text != "")
             {
                 SendMsgShow();
             }

@@ -12,15 +12,16 @@ namespace Chatting_Room
         {
             try
             {
-                Ping objPingSender = new Ping();
-
-                if (objPingSender.Send(IP).Status == IPStatus.Success)
+                using (Ping objPingSender = new Ping())
                 {
-                    return true;
-                }
-                else
-                {
-                    return false;
+                    if (objPingSender.Send(IP).Status == IPStatus.Success)
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
                 }
             }
 

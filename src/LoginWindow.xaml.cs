@@ -123,13 +123,6 @@ namespace Chatting_Room
             }
             else//未查询到用户名
             {
-                if (tUserName.Text == "textman" && tUserPassword.Password == "<TEST_PASSWORD>")
-                {
-                    MainWindow MainWindow1 = new MainWindow();
-                    MainWindow1.Show();
-                    this.Close();
-                    return;
-                }
                 MessageBox.Show("用户不存在！");
             }
 

@@ -21,6 +21,7 @@ namespace Chatting_Room
             try
             {
 
+                CloseDB();
                 conn=new MySqlConnection();
                 conn.ConnectionString = myConnectionString;
                 if (conn.State == ConnectionState.Closed)
@@ -63,16 +64,17 @@ namespace Chatting_Room
             }
             catch (Exception oe)
             {
+               reader = null;
                MessageBox.Show(oe.Message);
             }
 
             return reader;
         }
-        public void NonQueryCommand(string sql)
+        public bool NonQueryCommand(string sql)
         {
-            NonQueryCommand(sql, new MySqlParameter[0]);
+            return NonQueryCommand(sql, new MySqlParameter[0]);
         }
-        public void NonQueryCommand(string sql, params MySqlParameter[] parameters)
+        public bool NonQueryCommand(string sql, params MySqlParameter[] parameters)
         {
             try
             {
@@ -85,6 +87,7 @@ namespace Chatting_Room
                         cmd.Parameters.AddRange(parameters);
                     }
                     cmd.ExecuteNonQuery();
+                    return true;
                 }
 
             }
@@ -94,6 +97,7 @@ namespace Chatting_Room
                 MessageBox.Show(oe.Message);
 
             }
+            return false;
         }
         public MySqlDataAdapter QueryAdapter(string sql)
         {

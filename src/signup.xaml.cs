@@ -25,7 +25,9 @@ namespace Chatting_Room
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-
+            tUserName_TextChanged(tUserName, null);
+            tUserPassword_PasswordChanged(tUserPassword, null);
+            tEmailAddr_TextChanged(tEmailAddr, null);
         }
         private void LoginMouseMove(object sender, MouseEventArgs e)
         {
@@ -91,6 +93,7 @@ namespace Chatting_Room
                 if (reader.Read())
                 {
                     MessageBox.Show("用户名已注册！");
+                    db.CloseDB();
                     return;
                 }
 
@@ -101,16 +104,21 @@ namespace Chatting_Room
                 if (reader.Read())
                 {
                     MessageBox.Show("邮箱号已注册！");
+                    db.CloseDB();
                     return;
                 }
 
                 string sql2 = "insert into logininfo(username,password,emailaddr)" +
                               "values(@username,@password,@emailaddr)";
 
-                db.NonQueryCommand(sql2,
+                if (!db.NonQueryCommand(sql2,
                     new MySqlParameter("@username", tUserName.Text),
                     new MySqlParameter("@password", tUserPassword.Password),
-                    new MySqlParameter("@emailaddr", tEmailAddr.Text));
+                    new MySqlParameter("@emailaddr", tEmailAddr.Text)))
+                {
+                    db.CloseDB();
+                    return;
+                }
 
                 MessageBox.Show("注册成功！");
 

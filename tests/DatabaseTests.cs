@@ -19,11 +19,12 @@ namespace Chatting_Room.Tests
             return cmd.ExecuteReader();
         }
 
-        void NonQuery(MySqlConnection conn, string sql, params MySqlParameter[] parameters)
+        long NonQuery(MySqlConnection conn, string sql, params MySqlParameter[] parameters)
         {
             MySqlCommand cmd = new MySqlCommand(sql, conn);
             cmd.Parameters.AddRange(parameters);
             cmd.ExecuteNonQuery();
+            return cmd.LastInsertedId;
         }
 
         [Fact]
@@ -62,16 +63,29 @@ namespace Chatting_Room.Tests
                         Assert.Equal("今天'好'心情", reader["Sign"].ToString());
                     }
 
-                    // 聊天: 发送, 再取最新一条
+                    // 聊天: 发送; 首次只取最新一条, 之后取上次以来的每一条
                     string time = DateTime.Now.ToString("G");
-                    NonQuery(conn, "insert into message(FromUserID,ToUserID,Message,MessageTypeID,MessageDateTime)" + "values(@FromUserID,'2',@Message,'1',@MessageDateTime)",
-                        new MySqlParameter("@FromUserID", user), new MySqlParameter("@Message", "你好，聊天室"), new MySqlParameter("@MessageDateTime", time));
-                    using (MySqlDataReader reader = Query(conn, "select  ID, FromUserID, Message, MessageDateTime from message where ID = (select max(id) from message)"))
+                    string send = "insert into message(FromUserID,ToUserID,Message,MessageTypeID,MessageDateTime)" + "values(@FromUserID,'2',@Message,'1',@MessageDateTime)";
+                    string update = "select  ID, FromUserID, Message, MessageDateTime from message where ID > nullif(@ID, '') or ID = (select max(id) from message) order by ID";
+                    long Send(string text) => NonQuery(conn, send, new MySqlParameter("@FromUserID", user), new MySqlParameter("@Message", text), new MySqlParameter("@MessageDateTime", time));
+                    long seen = Send("你好，聊天室");
+                    Send("第二条");
+                    Send("第三条");
+                    using (MySqlDataReader reader = Query(conn, update, new MySqlParameter("@ID", "")))
                     {
                         Assert.True(reader.Read());
                         Assert.Equal(user, reader["FromUserID"].ToString());
-                        Assert.Equal("你好，聊天室", reader["Message"].ToString());
+                        Assert.Equal("第三条", reader["Message"].ToString());
                         Assert.Equal(time, reader["MessageDateTime"].ToString());
+                        Assert.False(reader.Read());
+                    }
+                    using (MySqlDataReader reader = Query(conn, update, new MySqlParameter("@ID", seen.ToString())))
+                    {
+                        Assert.True(reader.Read());
+                        Assert.Equal("第二条", reader["Message"].ToString());
+                        Assert.True(reader.Read());
+                        Assert.Equal("第三条", reader["Message"].ToString());
+                        Assert.False(reader.Read());
                     }
                 }
                 finally
