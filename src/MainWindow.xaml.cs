@@ -19,9 +19,8 @@ namespace Chatting_Room
 
         private void Exit_Click(object sender, RoutedEventArgs e)
         {
-            foreach (var item in Application.Current.Windows)
+            foreach (Window win in Application.Current.Windows)
             {
-                Window win = (Window)item;
                 win.Close();
             }
         }
