@@ -23,8 +23,8 @@ namespace Chatting_Room
         public static string systemtime = "";
 
         DispatcherTimer m_mTime;//系统时间定时器
-        static string newestmessage = "";           //当前消息id
-        static string newestmessage_ex = "";          //上一次消息id,若不大于当前消息id则更新消息
+        static string newestmessageid = "";         //当前消息id
+        static string newestmessageid_ex = "";        //上一次消息id,若不大于当前消息id则更新消息
         static string newestuserid = "";            //发送用户
         static string newestdatetime = "";          //发送时间
         static string newestmessagetext = "";       //发送消息
@@ -156,18 +156,18 @@ namespace Chatting_Room
                MYSQLDB db = new MYSQLDB();
                string sql = "select  ID, FromUserID, Message, MessageDateTime from message where ID > nullif(@ID, '') or ID = (select max(id) from message) order by ID";
 
-               MySqlDataReader reader = db.QueryCommand(sql, new MySqlParameter("@ID", newestmessage));
+               MySqlDataReader reader = db.QueryCommand(sql, new MySqlParameter("@ID", newestmessageid));
 
                //上一次更新后的id
-               newestmessage_ex = newestmessage;
+               newestmessageid_ex = newestmessageid;
                while (reader != null && reader.Read())
                {
-                   newestmessage = reader["ID"].ToString();
+                   newestmessageid = reader["ID"].ToString();
                    newestuserid = reader["FromUserID"].ToString();
                    newestdatetime = reader["MessageDateTime"].ToString();
                    newestmessagetext = reader["Message"].ToString();
 
-                   if (newestmessage_ex != newestmessage && newestuserid != PublicClass.pUserName)
+                   if (newestmessageid_ex != newestmessageid && newestuserid != PublicClass.pUserName)
                    {
                        mclass.isupdate = true;
                        mclass.updatemessage = (mclass.updatemessage == null ? "" : mclass.updatemessage + "\n") + newestuserid + "(" + newestdatetime + ")\n" + newestmessagetext;

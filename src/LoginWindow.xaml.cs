@@ -62,8 +62,8 @@ namespace Chatting_Room
             {
                 return;
             }
-            string L = "select * from logininfo where username='" + MySqlHelper.EscapeString(tUserName.Text ?? "") + "'";
-            reader = db.QueryCommand(L);
+            string sql = "select * from logininfo where username='" + MySqlHelper.EscapeString(tUserName.Text ?? "") + "'";
+            reader = db.QueryCommand(sql);
             if (reader == null)
             {
                 MessageBox.Show("数据库连接错误");

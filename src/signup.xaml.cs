@@ -140,18 +140,18 @@ namespace Chatting_Room
         private void tUserName_TextChanged(object sender, TextChangedEventArgs e)
         {
            
-            bool IfInt = false;
+            bool IfInvalid = false;
             string Test = tUserName.Text;
             for (int i = 0; i < Test.Length; i++)
             {
                 if (!char.IsLetterOrDigit(Test[i]))
                 {
-                    IfInt = true;
+                    IfInvalid = true;
                 }
             }
 
 
-            if (IfInt==true)
+            if (IfInvalid==true)
             {
                 tUserName.BorderBrush = Brushes.Red;
             }
@@ -181,17 +181,17 @@ namespace Chatting_Room
         private void tUserPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
             
-            bool IfIntSym = false;
+            bool IfInvalid = false;
             string Test = tUserPassword.Password;
             for (int i = 0; i < Test.Length; i++)
             {
                 if (!char.IsLetterOrDigit(Test[i])&&!(char.IsPunctuation(Test[i]))&&!char.IsSymbol(Test[i]))
                 {
-                    IfIntSym = true;
+                    IfInvalid = true;
                 }
             }
 
-            if (IfIntSym == true)
+            if (IfInvalid == true)
             {
                 tUserPassword.BorderBrush = Brushes.Red;
             }
