@@ -9,14 +9,14 @@ using MySql.Data.MySqlClient;
 
 namespace Chatting_Room
 {
-    /// <summary>
-    /// ChattingWindow.xaml 的交互逻辑
-    /// </summary>
     internal class ChattingWindowClass
     {
         public string updatemessage;
         public bool isupdate;
     }
+    /// <summary>
+    /// ChattingWindow.xaml 的交互逻辑
+    /// </summary>
     public partial class ChattingWindow : Window
     {
         public static string SendTextContent = "";
